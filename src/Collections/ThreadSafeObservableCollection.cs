@@ -221,15 +221,14 @@ namespace At.Soldera.Sms2.Shared.Utils.Collections
                 try
                 {
                     CheckReentrancy();
-                    // The old value is captured for the Replace event; the write itself happens
-                    // after the write lock is released.
+                    // The old value is captured for the Replace event before it is overwritten.
                     item2 = this[index];
+                    base.SetItem(index, item);
                 }
                 finally
                 {
                     rwLock.ExitWriteLock();
                 }
-                base.SetItem(index, item);
                 OnPropertyChanged(IndexerName);
                 OnCollectionChanged(NotifyCollectionChangedAction.Replace, item2, item, index);
             }
