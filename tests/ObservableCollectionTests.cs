@@ -131,13 +131,14 @@ namespace At.Soldera.Sms2.Shared.Utils.Tests
             var enumerator = collection.GetEnumerator();
             var writer = new Thread(() => collection[0] = "b");
 
+            ThreadState state;
             writer.Start();
-            while ((writer.ThreadState & (ThreadState.WaitSleepJoin | ThreadState.Stopped)) == 0)
+            while (((state = writer.ThreadState) & (ThreadState.WaitSleepJoin | ThreadState.Stopped)) == 0)
             {
                 Thread.Sleep(1);
             }
 
-            Assert.Equal(ThreadState.WaitSleepJoin, writer.ThreadState);
+            Assert.Equal(ThreadState.WaitSleepJoin, state);
             Assert.Equal("a", collection[0]);
             enumerator.Dispose();
             writer.Join();
