@@ -222,6 +222,10 @@ namespace At.Soldera.Sms2.Shared.Utils.Tests
             Assert.Equal(new[] { ".log", ".txt" }, empty.LogFileExtension);
             empty.LogFileExtension = new List<string> { ".1", "", ".2" };
             Assert.Equal(new[] { ".1", ".2" }, empty.LogFileExtension);
+            empty.LogFileExtension = new List<string>();
+            Assert.Empty(empty.LogFileExtension);
+            empty.DumpFileExtension = new List<string> { "", null };
+            Assert.Empty(empty.DumpFileExtension);
         }
     }
 }

@@ -9,6 +9,8 @@ using At.Soldera.Sms2.Shared.Utils.Extensions;
 using log4net;
 using log4net.Appender;
 using log4net.Config;
+using log4net.Core;
+using log4net.Repository.Hierarchy;
 using Xunit;
 
 namespace At.Soldera.Sms2.Shared.Utils.Tests
@@ -94,6 +96,43 @@ namespace At.Soldera.Sms2.Shared.Utils.Tests
             logger.FatalFormatOnce("{0} {1}", name, 4);
 
             Assert.Equal(new[] { "WARN " + name + " 1", "INFO " + name + " 2", "ERROR " + name + " 3", "FATAL " + name + " 4" }, Logged(name));
+        }
+
+        /// <summary>
+        /// Holds each event it is given until Release is set.
+        /// </summary>
+        private class GateAppender : AppenderSkeleton
+        {
+            public readonly ManualResetEventSlim Entered = new ManualResetEventSlim();
+            public readonly ManualResetEventSlim Release = new ManualResetEventSlim();
+
+            protected override void Append(LoggingEvent loggingEvent)
+            {
+                Entered.Set();
+                Release.Wait();
+            }
+        }
+
+        [Fact]
+        public void OnceOnlyMessageLoggedByTwoThreadsAtOnceIsLoggedOnce()
+        {
+            var logger = NewLogger();
+            var name = logger.Logger.Name;
+            var gate = new GateAppender();
+            ((Logger)logger.Logger).AddAppender(gate);
+            var first = new Thread(() => logger.InfoFormatOnce("{0}", name));
+            var second = new Thread(() => logger.WarnIf(true, name, true));
+
+            first.Start();
+            gate.Entered.Wait();
+            second.Start();
+            // Time for the second call to log as well, unless it waits for the first to be recorded.
+            second.Join(300);
+            gate.Release.Set();
+            first.Join();
+            second.Join();
+
+            Assert.Equal(new[] { "INFO " + name }, Logged(name));
         }
     }
 

@@ -214,6 +214,53 @@ namespace At.Soldera.Sms2.Shared.Utils.Tests
             Assert.Equal(new[] { "Count", "Item[]", "Remove -@-1 b@1" }, events);
         }
 
+        /// <summary>
+        /// Two threads remove at once, by item and by index; each removal has to take the item it
+        /// was asked for and report the item it took.
+        /// </summary>
+        [Fact]
+        public void ConcurrentRemovalsTakeAndReportTheRightItems()
+        {
+            var items = Enumerable.Range(0, 2000).Select(i => i.ToString()).ToList();
+            var collection = new ThreadSafeDispatcherAwareObservableCollection<string>(items);
+            var removed = new List<string>();
+            var failures = new List<string>();
+            collection.CollectionChanged += (s, e) => { lock (removed) removed.Add((string)e.OldItems[0]); };
+            Action<Action> run = work =>
+            {
+                try { work(); }
+                catch (Exception e) { lock (failures) failures.Add(e.Message); }
+            };
+
+            var threads = new[] { 0, 1 }.Select(parity => new Thread(() => run(() =>
+            {
+                foreach (var item in items.Where(i => int.Parse(i) % 2 == parity))
+                {
+                    if (!collection.RemoveItem(item)) { throw new Exception("not removed: " + item); }
+                }
+            }))).ToList();
+            threads.ForEach(t => t.Start());
+            threads.ForEach(t => t.Join());
+
+            Assert.Empty(failures);
+            Assert.Empty(collection);
+            Assert.Equal(items.OrderBy(i => i), removed.OrderBy(i => i));
+
+            collection = new ThreadSafeDispatcherAwareObservableCollection<string>(items);
+            removed.Clear();
+            collection.CollectionChanged += (s, e) => { lock (removed) removed.Add((string)e.OldItems[0]); };
+            threads = new[] { 0, 1 }.Select(t => new Thread(() => run(() =>
+            {
+                for (var i = 0; i < items.Count / 2; i++) { collection.RemoveAt(0); }
+            }))).ToList();
+            threads.ForEach(t => t.Start());
+            threads.ForEach(t => t.Join());
+
+            Assert.Empty(failures);
+            Assert.Empty(collection);
+            Assert.Equal(items.OrderBy(i => i), removed.OrderBy(i => i));
+        }
+
         [Fact]
         public void SurrogateWritesAPlainListAndReadsTheCollectionBack()
         {

@@ -129,17 +129,20 @@ namespace At.Soldera.Sms2.Shared.Utils.Collections
 					return false;
 
 
-				// The reader lock is upgraded only after the index lookup; an upgrade may briefly
-				// give up the lock, so another writer can change the list between the lookup and
-				// the removal.
+				// An upgrade may briefly give up the lock, so another writer can change the list
+				// before it returns; the index is looked up again under the writer lock.
 				var newCookie = this.rwLock.UpgradeToWriterLock(10000);
 
 				T removedItem;
 
-				removedItem = this[index];
-
 				try
 				{
+					index = this.IndexOf(item);
+
+					if (index < 0)
+						return false;
+
+					removedItem = this[index];
 					base.RemoveItem(index);
 				}
 				finally
@@ -208,12 +211,14 @@ namespace At.Soldera.Sms2.Shared.Utils.Collections
 
 			try
 			{
-				var removedItem = this[index];
+				T removedItem;
 
 				var newCookie = this.rwLock.UpgradeToWriterLock(10000);
 
 				try
 				{
+					// Read under the writer lock, as the upgrade may let another writer in first.
+					removedItem = this[index];
 					base.RemoveItem(index);
 				}
 				finally
@@ -302,12 +307,14 @@ namespace At.Soldera.Sms2.Shared.Utils.Collections
 
 			try
 			{
-				var removedItem = this[oldIndex];
+				T removedItem;
 
 				var newCookie = this.rwLock.UpgradeToWriterLock(10000);
 
 				try
 				{
+					removedItem = this[oldIndex];
+
 					// A move is a removal followed by an insert, so newIndex is taken against the
 					// list after the item is gone. For example, with items A B C, moving 0 to 2
 					// gives B C A.

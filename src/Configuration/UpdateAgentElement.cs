@@ -90,15 +90,15 @@ namespace At.Soldera.Sms2.Shared.Utils.Configuration
             get { return DumpFileExtensions.Split(",".ToCharArray(), StringSplitOptions.RemoveEmptyEntries).Select(s => s.Trim()).Where(final => !String.IsNullOrEmpty(final)).ToList(); }
             set
             {
-                // If every entry is null or empty, ext stays null and that null is what gets
-                // stored.
+                // If every entry is null or empty, ext stays null and an empty string is stored,
+                // so the list reads back empty.
                 string ext = null;
                 foreach (var element in value.Where(element => !String.IsNullOrEmpty(element)))
                 {
                     if (ext != null) ext += ",";
                     ext += element;
                 }
-                DumpFileExtensions = ext;
+                DumpFileExtensions = ext ?? string.Empty;
             }
         }
 
@@ -120,7 +120,7 @@ namespace At.Soldera.Sms2.Shared.Utils.Configuration
                     if (ext != null) ext += ",";
                     ext += element;
                 }
-                LogFileExtensions = ext;
+                LogFileExtensions = ext ?? string.Empty;
             }
         }
 

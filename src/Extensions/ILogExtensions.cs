@@ -9,7 +9,8 @@ namespace At.Soldera.Sms2.Shared.Utils.Extensions
   {
     /// <summary>
     /// One set shared by every logger and every level, keyed by message text only. After a text is
-    /// logged once at any level, the same text is suppressed at all levels for once-calls.
+    /// logged once at any level, the same text is suppressed at all levels for once-calls. Each
+    /// call checks, logs and records under a lock on the set, so concurrent callers log a text once.
     /// </summary>
     static readonly HashSet<string> messages = new HashSet<string>();
 
@@ -22,15 +23,18 @@ namespace At.Soldera.Sms2.Shared.Utils.Extensions
     {
       if (conditionResult)
       {
-        if (logOnlyOnce && messages.Contains(message))
+        lock (messages)
         {
-          return true;
-        }
+          if (logOnlyOnce && messages.Contains(message))
+          {
+            return true;
+          }
 
-        logger.Info(message);
-        if (logOnlyOnce)
-        {
-          messages.Add(message);
+          logger.Info(message);
+          if (logOnlyOnce)
+          {
+            messages.Add(message);
+          }
         }
       }
 
@@ -41,15 +45,18 @@ namespace At.Soldera.Sms2.Shared.Utils.Extensions
     {
       if (conditionResult)
       {
-        if (logOnlyOnce && messages.Contains(message))
+        lock (messages)
         {
-          return true;
-        }
+          if (logOnlyOnce && messages.Contains(message))
+          {
+            return true;
+          }
 
-        logger.Warn(message);
-        if (logOnlyOnce)
-        {
-          messages.Add(message);
+          logger.Warn(message);
+          if (logOnlyOnce)
+          {
+            messages.Add(message);
+          }
         }
       }
 
@@ -60,15 +67,18 @@ namespace At.Soldera.Sms2.Shared.Utils.Extensions
     {
       if (conditionResult)
       {
-        if (logOnlyOnce && messages.Contains(message))
+        lock (messages)
         {
-          return true;
-        }
+          if (logOnlyOnce && messages.Contains(message))
+          {
+            return true;
+          }
 
-        logger.Error(message);
-        if (logOnlyOnce)
-        {
-          messages.Add(message);
+          logger.Error(message);
+          if (logOnlyOnce)
+          {
+            messages.Add(message);
+          }
         }
       }
 
@@ -79,15 +89,18 @@ namespace At.Soldera.Sms2.Shared.Utils.Extensions
     {
       if (conditionResult)
       {
-        if (logOnlyOnce && messages.Contains(message))
+        lock (messages)
         {
-          return true;
-        }
+          if (logOnlyOnce && messages.Contains(message))
+          {
+            return true;
+          }
 
-        logger.Fatal(message);
-        if (logOnlyOnce)
-        {
-          messages.Add(message);
+          logger.Fatal(message);
+          if (logOnlyOnce)
+          {
+            messages.Add(message);
+          }
         }
       }
 
@@ -104,49 +117,61 @@ namespace At.Soldera.Sms2.Shared.Utils.Extensions
     public static void WarnFormatOnce(this ILog logger, string format, params object[] args)
     {
       string message = string.Format(format, args);
-      if(messages.Contains(message))
+      lock (messages)
       {
-        return;
-      }
+        if (messages.Contains(message))
+        {
+          return;
+        }
 
-      logger.Warn(message);
-      messages.Add(message);
+        logger.Warn(message);
+        messages.Add(message);
+      }
     }
 
     public static void InfoFormatOnce(this ILog logger, string format, params object[] args)
     {
       string message = string.Format(format, args);
-      if (messages.Contains(message))
+      lock (messages)
       {
-        return;
-      }
+        if (messages.Contains(message))
+        {
+          return;
+        }
 
-      logger.Info(message);
-      messages.Add(message);
+        logger.Info(message);
+        messages.Add(message);
+      }
     }
 
     public static void ErrorFormatOnce(this ILog logger, string format, params object[] args)
     {
       string message = string.Format(format, args);
-      if (messages.Contains(message))
+      lock (messages)
       {
-        return;
-      }
+        if (messages.Contains(message))
+        {
+          return;
+        }
 
-      logger.Error(message);
-      messages.Add(message);
+        logger.Error(message);
+        messages.Add(message);
+      }
     }
 
     public static void FatalFormatOnce(this ILog logger, string format, params object[] args)
     {
       string message = string.Format(format, args);
-      if (messages.Contains(message))
+      lock (messages)
       {
-        return;
-      }
+        if (messages.Contains(message))
+        {
+          return;
+        }
 
-      logger.Fatal(message);
-      messages.Add(message);
+        logger.Fatal(message);
+        messages.Add(message);
+      }
     }
   }
 }
