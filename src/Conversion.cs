@@ -37,7 +37,7 @@ namespace At.Soldera.Sms2.Shared.Utils
                 string result = args.Aggregate(
                     string.Empty,
                     (current, arg) => current + (arg == null ? "null" : arg.ToString()) + sep);
-                return result.TrimEnd(sep);
+                return result.Remove(result.Length - 1);
             }
             return string.Empty;
         }

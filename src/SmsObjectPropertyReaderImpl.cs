@@ -235,7 +235,7 @@ namespace At.Soldera.Sms2.Shared.Utils
                         var xTextsAfter = xElement.NodesAfterSelf().Where(x => x.NodeType == XmlNodeType.Text);
 
                         var textMerge = xTextsBefore.Concat(xTextsAfter);
-                        var orderedXTexts = textMerge.Select(txt => txt.ToString().Trim()).Where(txt => !String.IsNullOrEmpty(txt)).ToList();
+                        var orderedXTexts = textMerge.Select(txt => ((XText)txt).Value.Trim()).Where(txt => !String.IsNullOrEmpty(txt)).ToList();
 
                         //Wenn Text vor oder Text nach dem Element ist
                         if (orderedXTexts.Any())
@@ -339,7 +339,7 @@ namespace At.Soldera.Sms2.Shared.Utils
                             // document order.
                             allNodes.InsertRange(0,xTextsBefore);   //Sortierung NEU==> [XmlNodes]
 
-                            arrayvalue = allNodes.Aggregate(arrayvalue, (current, text) => current + (text.ToString() + PropertyParsing.PropertiesArraySeparator));
+                            arrayvalue = allNodes.Aggregate(arrayvalue, (current, text) => current + (((XText)text).Value + PropertyParsing.PropertiesArraySeparator));
                             //Letztes Trennzeichen entfernen
                             arrayvalue = arrayvalue.Remove(arrayvalue.Length - PropertyParsing.PropertiesArraySeparator.Length, PropertyParsing.PropertiesArraySeparator.Length);
                             ancestors = xElement.Ancestors();

@@ -191,7 +191,7 @@ namespace At.Soldera.Sms2.Shared.Utils.Collections
                 throw new ArgumentException("Multidimensional arrays not supported");
 
             if (array.GetLowerBound(0) != 0)
-                throw new ArgumentNullException("LowerBound != 0");
+                throw new ArgumentException("LowerBound != 0");
 
             if (index < 0)
                 throw new ArgumentException("Index < 0");

@@ -33,8 +33,10 @@ namespace At.Soldera.Sms2.Shared.Utils.Collections
         #endregion
         #region Events
 
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
 
+		[field: NonSerialized]
 		public event NotifyCollectionChangedEventHandler CollectionChanged;
 
 		#endregion
@@ -483,7 +485,15 @@ namespace At.Soldera.Sms2.Shared.Utils.Collections
 
 		private readonly SimpleMonitor monitor = new SimpleMonitor();
 
-		readonly System.Threading.ReaderWriterLock rwLock = new System.Threading.ReaderWriterLock();
+		// Not serialized; a deserialized collection makes its own.
+		[NonSerialized]
+		System.Threading.ReaderWriterLock rwLock = new System.Threading.ReaderWriterLock();
+
+		[OnDeserialized]
+		private void OnDeserialized(StreamingContext context)
+		{
+			this.rwLock = new System.Threading.ReaderWriterLock();
+		}
 
 		private void CopyFrom(IEnumerable<T> collection)
 		{

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Threading;
 using System.Windows.Threading;
 
@@ -22,9 +23,11 @@ namespace At.Soldera.Sms2.Shared.Utils.Collections
         private readonly SimpleMonitor monitor = new SimpleMonitor();
         /// <summary>
         /// Recursion is supported so that a handler running on the same thread can read the list
-        /// while a change is still holding the upgradeable lock.
+        /// while a change is still holding the upgradeable lock. It is not serialized; a
+        /// deserialized collection makes its own.
         /// </summary>
-        private readonly ReaderWriterLockSlim rwLock = new ReaderWriterLockSlim(LockRecursionPolicy.SupportsRecursion);
+        [NonSerialized]
+        private ReaderWriterLockSlim rwLock = new ReaderWriterLockSlim(LockRecursionPolicy.SupportsRecursion);
         /// <summary>
         /// Holds change events while queuing is on; it is null whenever queuing is off.
         /// </summary>
@@ -54,8 +57,10 @@ namespace At.Soldera.Sms2.Shared.Utils.Collections
             CopyFrom(collection);
         }
 
+        [field: NonSerialized]
         public event PropertyChangedEventHandler PropertyChanged;
 
+        [field: NonSerialized]
         public event NotifyCollectionChangedEventHandler CollectionChanged;
 
         public bool ForceResetOnDisableQueuing { get; set; }
@@ -74,37 +79,47 @@ namespace At.Soldera.Sms2.Shared.Utils.Collections
             set
             {
                 NotifyCollectionChangedEventArgs e;
-                lock (this)
+                // Changes hold the upgradeable lock while they raise their events, so holding it
+                // here keeps a change on another thread from raising its event amid the replay.
+                rwLock.EnterUpgradeableReadLock();
+                try
                 {
-                    if (queueDeferredCollectionChanged != value)
+                    lock (this)
                     {
-                        queueDeferredCollectionChanged = value;
-                        // Deferral is tied to queuing, so events are held rather than raised while
-                        // the queue is in use.
-                        deferNotification = value;
-                        if (value)
+                        if (queueDeferredCollectionChanged != value)
                         {
-                            ccqueue = new ConcurrentQueue<NotifyCollectionChangedEventArgs>();
-                        }
-                        else if (ccqueue != null)
-                        {
-                            if (!ForceResetOnDisableQueuing)
+                            queueDeferredCollectionChanged = value;
+                            // Deferral is tied to queuing, so events are held rather than raised while
+                            // the queue is in use.
+                            deferNotification = value;
+                            if (value)
                             {
-                                while (ccqueue != null && ccqueue.TryDequeue(out e))
+                                ccqueue = new ConcurrentQueue<NotifyCollectionChangedEventArgs>();
+                            }
+                            else if (ccqueue != null)
+                            {
+                                if (!ForceResetOnDisableQueuing)
                                 {
-                                    // deferNotification is already false at this point, so each
-                                    // replayed event goes to the handlers instead of being queued
-                                    // again.
-                                    OnCollectionChanged(e);
+                                    while (ccqueue != null && ccqueue.TryDequeue(out e))
+                                    {
+                                        // deferNotification is already false at this point, so each
+                                        // replayed event goes to the handlers instead of being queued
+                                        // again.
+                                        OnCollectionChanged(e);
+                                    }
                                 }
+                                else
+                                {
+                                    OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+                                }
+                                ccqueue = null;
                             }
-                            else
-                            {
-                                OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
-                            }
-                            ccqueue = null;
                         }
                     }
+                }
+                finally
+                {
+                    rwLock.ExitUpgradeableReadLock();
                 }
             }
         }
@@ -520,6 +535,12 @@ namespace At.Soldera.Sms2.Shared.Utils.Collections
 
         private void CheckThreadingAccess()
         {
+        }
+
+        [OnDeserialized]
+        private void OnDeserialized(StreamingContext context)
+        {
+            rwLock = new ReaderWriterLockSlim(LockRecursionPolicy.SupportsRecursion);
         }
 
         [Serializable]

@@ -173,7 +173,7 @@ namespace At.Soldera.Sms2.Shared.Utils.Configuration
 				this["showDebugTooltip"] = value;
 				// Raised after the value is stored, so handlers reading the property see the new
 				// value.
-				OnPropertyChanged("showDebugTooltip");
+				OnPropertyChanged("ShowDebugToolTip");
             }
 		}
 
@@ -240,7 +240,7 @@ namespace At.Soldera.Sms2.Shared.Utils.Configuration
             set
             {
                 this["preloadMediaSource"] = value;
-                OnPropertyChanged("preloadMediaSource");
+                OnPropertyChanged("PreloadMediaSource");
             }
         }
 
@@ -252,7 +252,7 @@ namespace At.Soldera.Sms2.Shared.Utils.Configuration
 			set 
 			{ 
 				this["screensToIgnore"] = value;
-				OnPropertyChanged("screensToIgnore");
+				OnPropertyChanged("ScreensToIgnore");
 			}
 		}
 
