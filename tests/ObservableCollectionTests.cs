@@ -222,43 +222,37 @@ namespace At.Soldera.Sms2.Shared.Utils.Tests
         public void ConcurrentRemovalsTakeAndReportTheRightItems()
         {
             var items = Enumerable.Range(0, 2000).Select(i => i.ToString()).ToList();
-            var collection = new ThreadSafeDispatcherAwareObservableCollection<string>(items);
-            var removed = new List<string>();
-            var failures = new List<string>();
-            collection.CollectionChanged += (s, e) => { lock (removed) removed.Add((string)e.OldItems[0]); };
-            Action<Action> run = work =>
+            Action<Action<ThreadSafeDispatcherAwareObservableCollection<string>, int>> removeOnTwoThreads = remove =>
             {
-                try { work(); }
-                catch (Exception e) { lock (failures) failures.Add(e.Message); }
+                var collection = new ThreadSafeDispatcherAwareObservableCollection<string>(items);
+                var removed = new List<string>();
+                var failures = new List<string>();
+                collection.CollectionChanged += (s, e) => { lock (removed) removed.Add((string)e.OldItems[0]); };
+
+                var threads = new[] { 0, 1 }.Select(parity => new Thread(() =>
+                {
+                    try { remove(collection, parity); }
+                    catch (Exception e) { lock (failures) failures.Add(e.Message); }
+                })).ToList();
+                threads.ForEach(t => t.Start());
+                threads.ForEach(t => t.Join());
+
+                Assert.Empty(failures);
+                Assert.Empty(collection);
+                Assert.Equal(items.OrderBy(i => i), removed.OrderBy(i => i));
             };
 
-            var threads = new[] { 0, 1 }.Select(parity => new Thread(() => run(() =>
+            removeOnTwoThreads((collection, parity) =>
             {
                 foreach (var item in items.Where(i => int.Parse(i) % 2 == parity))
                 {
                     if (!collection.RemoveItem(item)) { throw new Exception("not removed: " + item); }
                 }
-            }))).ToList();
-            threads.ForEach(t => t.Start());
-            threads.ForEach(t => t.Join());
-
-            Assert.Empty(failures);
-            Assert.Empty(collection);
-            Assert.Equal(items.OrderBy(i => i), removed.OrderBy(i => i));
-
-            collection = new ThreadSafeDispatcherAwareObservableCollection<string>(items);
-            removed.Clear();
-            collection.CollectionChanged += (s, e) => { lock (removed) removed.Add((string)e.OldItems[0]); };
-            threads = new[] { 0, 1 }.Select(t => new Thread(() => run(() =>
+            });
+            removeOnTwoThreads((collection, parity) =>
             {
                 for (var i = 0; i < items.Count / 2; i++) { collection.RemoveAt(0); }
-            }))).ToList();
-            threads.ForEach(t => t.Start());
-            threads.ForEach(t => t.Join());
-
-            Assert.Empty(failures);
-            Assert.Empty(collection);
-            Assert.Equal(items.OrderBy(i => i), removed.OrderBy(i => i));
+            });
         }
 
         [Fact]
