@@ -14,7 +14,7 @@ namespace At.Soldera.Sms2.Shared.Utils.Configuration
     /// <summary>
     /// When the attribute is absent, Value is 2.
     /// </summary>
-    [ConfigurationProperty("value", IsRequired = false, IsKey = true, DefaultValue = (int)2)]
+    [ConfigurationProperty("value", IsRequired = false, IsKey = true, DefaultValue = 2)]
     public int Value
     {
       get
