@@ -235,11 +235,7 @@ namespace At.Soldera.Sms2.Shared.Utils.Collections
 
             if (items.IsReadOnly)
                 throw new NotSupportedException("Collection is Read Only");
-            try {
-                Add((T)value);
-            } catch (InvalidCastException) {
-                throw;
-            }
+            Add((T)value);
             // Assumes InsertItem appended the item at the end. An override that places it
             // elsewhere makes this index inaccurate.
             return Count - 1;
@@ -256,11 +252,7 @@ namespace At.Soldera.Sms2.Shared.Utils.Collections
         void IList.Insert(int index, object value) {
             if (items.IsReadOnly)
                 throw new NotSupportedException("Collection is Read Only");
-            try {
-                Insert(index, (T)value);
-            } catch (InvalidCastException) {
-                throw;
-            }
+            Insert(index, (T)value);
         }
 
         void IList.Remove(object value) {
@@ -300,11 +292,7 @@ namespace At.Soldera.Sms2.Shared.Utils.Collections
         object IList.this[int index] {
             get { return items[index]; }
             set {
-                try {
-                    this[index] = (T)value;
-                } catch (InvalidCastException) {
-                    throw;
-                }
+                this[index] = (T)value;
             }
         }
 

@@ -78,7 +78,6 @@ namespace At.Soldera.Sms2.Shared.Utils.Collections
             }
             set
             {
-                NotifyCollectionChangedEventArgs e;
                 // Changes hold the upgradeable lock while they raise their events, so holding it
                 // here keeps a change on another thread from raising its event amid the replay.
                 rwLock.EnterUpgradeableReadLock();
@@ -100,7 +99,7 @@ namespace At.Soldera.Sms2.Shared.Utils.Collections
                             {
                                 if (!ForceResetOnDisableQueuing)
                                 {
-                                    while (ccqueue != null && ccqueue.TryDequeue(out e))
+                                    while (ccqueue != null && ccqueue.TryDequeue(out NotifyCollectionChangedEventArgs e))
                                     {
                                         // deferNotification is already false at this point, so each
                                         // replayed event goes to the handlers instead of being queued
@@ -232,12 +231,12 @@ namespace At.Soldera.Sms2.Shared.Utils.Collections
             try
             {
                 rwLock.EnterWriteLock();
-                T item2;
+                T originalItem;
                 try
                 {
                     CheckReentrancy();
                     // The old value is captured for the Replace event before it is overwritten.
-                    item2 = this[index];
+                    originalItem = this[index];
                     base.SetItem(index, item);
                 }
                 finally
@@ -245,7 +244,7 @@ namespace At.Soldera.Sms2.Shared.Utils.Collections
                     rwLock.ExitWriteLock();
                 }
                 OnPropertyChanged(IndexerName);
-                OnCollectionChanged(NotifyCollectionChangedAction.Replace, item2, item, index);
+                OnCollectionChanged(NotifyCollectionChangedAction.Replace, originalItem, item, index);
             }
             finally
             {
@@ -261,7 +260,7 @@ namespace At.Soldera.Sms2.Shared.Utils.Collections
             {
                 // The item is read under the upgradeable lock so the Move event can report it at
                 // both its old and new index.
-                T t = this[oldIndex];
+                T movedItem = this[oldIndex];
                 rwLock.EnterWriteLock();
                 try
                 {
@@ -269,14 +268,14 @@ namespace At.Soldera.Sms2.Shared.Utils.Collections
                     // A move is a remove followed by an insert at newIndex in the shortened list,
                     // so newIndex counts from after the removal.
                     base.RemoveItem(oldIndex);
-                    base.InsertItem(newIndex, t);
+                    base.InsertItem(newIndex, movedItem);
                 }
                 finally
                 {
                     rwLock.ExitWriteLock();
                 }
                 OnPropertyChanged(IndexerName);
-                OnCollectionChanged(NotifyCollectionChangedAction.Move, t, newIndex, oldIndex);
+                OnCollectionChanged(NotifyCollectionChangedAction.Move, movedItem, newIndex, oldIndex);
             }
             finally
             {
@@ -328,17 +327,17 @@ namespace At.Soldera.Sms2.Shared.Utils.Collections
             {
                 // When the item is not found, false is returned and no lock upgrade or event takes
                 // place.
-                int num = IndexOf(item);
-                if (num < 0)
+                int index = IndexOf(item);
+                if (index < 0)
                 {
                     return false;
                 }
                 rwLock.EnterWriteLock();
-                T item2 = this[num];
+                T removedItem = this[index];
                 try
                 {
                     CheckReentrancy();
-                    base.RemoveItem(num);
+                    base.RemoveItem(index);
                 }
                 finally
                 {
@@ -346,7 +345,7 @@ namespace At.Soldera.Sms2.Shared.Utils.Collections
                 }
                 OnPropertyChanged(CountString);
                 OnPropertyChanged(IndexerName);
-                OnCollectionChanged(NotifyCollectionChangedAction.Remove, item2, num);
+                OnCollectionChanged(NotifyCollectionChangedAction.Remove, removedItem, index);
                 return true;
             }
             finally
@@ -361,15 +360,15 @@ namespace At.Soldera.Sms2.Shared.Utils.Collections
             rwLock.EnterUpgradeableReadLock();
             try
             {
-                int num = -1;
+                int index = -1;
                 rwLock.EnterWriteLock();
                 try
                 {
                     CheckReentrancy();
                     // The index is taken inside the write lock so the Add event reports the
                     // position the item actually went to.
-                    num = Count;
-                    base.InsertItem(num, item);
+                    index = Count;
+                    base.InsertItem(index, item);
                 }
                 finally
                 {
@@ -377,7 +376,7 @@ namespace At.Soldera.Sms2.Shared.Utils.Collections
                 }
                 OnPropertyChanged(CountString);
                 OnPropertyChanged(IndexerName);
-                OnCollectionChanged(NotifyCollectionChangedAction.Add, item, num);
+                OnCollectionChanged(NotifyCollectionChangedAction.Add, item, index);
             }
             finally
             {
@@ -441,21 +440,20 @@ namespace At.Soldera.Sms2.Shared.Utils.Collections
                 using (BlockReentrancy())
                 {
                     Delegate[] invocationList = collectionChanged.GetInvocationList();
-                    Delegate[] array = invocationList;
-                    for (int i = 0; i < array.Length; i++)
+                    for (int i = 0; i < invocationList.Length; i++)
                     {
-                        NotifyCollectionChangedEventHandler notifyCollectionChangedEventHandler = (NotifyCollectionChangedEventHandler)array[i];
+                        NotifyCollectionChangedEventHandler handler = (NotifyCollectionChangedEventHandler)invocationList[i];
                         // A handler whose target is a WPF object bound to another thread is run
                         // synchronously on that object's dispatcher; every other handler runs on
                         // the calling thread.
-                        DispatcherObject dispatcherObject = notifyCollectionChangedEventHandler.Target as DispatcherObject;
+                        DispatcherObject dispatcherObject = handler.Target as DispatcherObject;
                         if (dispatcherObject != null && !dispatcherObject.CheckAccess())
                         {
-                            dispatcherObject.Dispatcher.Invoke(DispatcherPriority.DataBind, notifyCollectionChangedEventHandler, this, e);
+                            dispatcherObject.Dispatcher.Invoke(DispatcherPriority.DataBind, handler, this, e);
                         }
                         else
                         {
-                            notifyCollectionChangedEventHandler(this, e);
+                            handler(this, e);
                         }
                     }
                 }
@@ -562,12 +560,12 @@ namespace At.Soldera.Sms2.Shared.Utils.Collections
 
             public void Enter()
             {
-                busyCount += 1;
+                busyCount++;
             }
 
             public void Dispose()
             {
-                busyCount -= 1;
+                busyCount--;
             }
         }
     }
